@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Shapes;
+using OpacityWindowWpf.Translation;
+
+namespace OpacityWindowWpf;
+
+/// <summary>
+///     Interaction logic for GuideProfile3Rd.xaml
+/// </summary>
+public partial class GuideProfile3Rd : UserControl, ISwitchable
+{
+    public delegate void Back(int step);
+
+    public delegate void HidePanel();
+
+    public delegate void Next(int step);
+
+    //******** PanelGridProfile3 First ********
+
+    // Fields
+
+    private Path PanelGridPath;
+
+    // Public Fields
+
+    public static int PunchHoleLocationX = 0;
+    public static int PunchHoleLocationY = 0;
+    public static int PunchHoleWidth = 0;
+    public static int PunchHoleHeight = 0;
+    //******** End data ******
+
+    public GuideProfile3Rd()
+    {
+        InitializeComponent();
+        TextBlockText.Text =
+            Strings.UserGuide_SetScreenContent_Please_review_the_information_displayed_in_this_profile_ +
+            Strings.UserGuide_SetScreenContent_It_is_highly_recommended_that_you_delete_profiles_in_order_to_minimize_exposed_information_on_this_device_;
+        TextBlockNext.Text = Strings.ScreenTracking_ScreenTracking_Next;
+        TextBlockText.Foreground = TextBlockNext.Foreground = new SolidColorBrush(Skin.TextColor);
+        
+        System.Windows.Media.DrawingVisual drawingVisualRectangle;
+        drawingVisualRectangle = CreateDrawingVisualRectangle();
+        var visual = new VisualHost { Visual = drawingVisualRectangle };
+        this.PanelProfile3.Children.Add(visual);
+        // ******* PanelGridProfile3 Second ********
+        PanelGridPath = new Path
+        {
+            Name = "GridProfile3",
+            Stroke = Brushes.Black,
+            Fill = Brushes.Black,
+            Opacity = 0.7,
+            Margin = new Thickness(0),
+            Stretch = Stretch.Fill,
+            Width = this.Width,
+            Height = this.Height
+        };
+
+        var mainRect = new RectangleGeometry(new Rect(0, 0, this.Width, this.Height));
+        var punchHole = new RectangleGeometry(new Rect(PunchHoleLocationX, PunchHoleLocationY, PunchHoleWidth,
+            PunchHoleHeight));
+        var combinedGeometry = Geometry.Combine(mainRect, punchHole, GeometryCombineMode.Exclude, null);
+        PanelGridPath.Data = combinedGeometry;
+        this.PanelProfile3.Children.Add(PanelGridPath);
+
+        //Fix Z-position on images
+        var list = new List<UIElement>();
+        foreach (UIElement uiElement in this.PanelProfile3.Children) list.Add(uiElement);
+
+        list.Reverse();
+
+        PanelProfile3.Children.Clear();
+        foreach (var uiElement in list) PanelProfile3.Children.Add(uiElement);
+    }
+    #region **** Event Handlers ****
+
+    public event Next NextClicked;
+
+    public event Back BackClicked;
+
+    public event HidePanel HideClicked;
+
+    private void ArrowRight_MouseDown(object sender, MouseButtonEventArgs e)
+    {
+        NextClicked?.Invoke(1);
+    }
+
+    private void ArrowLeft_MouseDown(object sender, MouseButtonEventArgs e)
+    {
+        BackClicked?.Invoke(-1);
+    }
+
+    //******** PanelGridProfile3 Third ********
+
+    /// <summary>
+    ///     Create a DrawingVisual that contains a rectangle.
+    /// </summary>
+    private DrawingVisual CreateDrawingVisualRectangle()
+    {
+        var drawingVisual = new DrawingVisual();
+
+        // Retrieve the DrawingContext in order to create new drawing content.
+        var drawingContext = drawingVisual.RenderOpen();
+
+        var activeBorder = new Pen(new SolidColorBrush(Color.FromRgb(255, 255, 255)), 1.5)
+        {
+            DashStyle = DashStyles.Dash
+        };
+        var theRect = new Rect(new Point(PunchHoleLocationX, PunchHoleLocationY),
+            new Size(PunchHoleWidth, PunchHoleHeight));
+        drawingContext.DrawRectangle(Brushes.Transparent, activeBorder, theRect);
+        // Persist the drawing content.
+        drawingContext.Close();
+
+        return drawingVisual;
+    }
+
+    #endregion
+
+    #region ISwitchable Members
+
+    public void ForwardedObjectState(object state)
+    {
+    }
+
+    #endregion
+
+
+    #region **** Event Handlers ****
+
+    private void ImageClose_MouseDown(object sender, MouseButtonEventArgs e)
+    {
+        HideClicked?.Invoke();
+    }
+
+    private void ImageDot_MouseDown(object sender, MouseButtonEventArgs e)
+    {
+        var sourceImage = (Image)sender;
+        if (sourceImage?.Tag != null)
+        {
+            var tag = sourceImage.Tag;
+            var result = 0;
+            try
+            {
+                result = Convert.ToInt32(tag); // Possible exception
+            }
+            catch (Exception)
+            {
+            }
+
+            BackClicked?.Invoke(result);
+        }
+    }
+
+    #endregion
+}
