@@ -133,7 +133,6 @@ namespace OpacityWindowWpf
 
         public void ForwardedObjectState(object state)
         {
-            throw new NotImplementedException();
         }
 
         #endregion

@@ -19,13 +19,13 @@ namespace OpacityWindowWpf
         private readonly System.Windows.Shapes.Path PanelGridPath;
 
         /// <summary>
-        /// Copied from GuideLoginsVaultSupport once, when the type is initialized, so the hole and
+        /// Copied from GuideLoginsVault once, when the type is initialized, so the hole and
         /// the ring match. Later changes there do not move this step's hole.
         /// </summary>
-        public static int PunchHoleLocationX = (GuideLoginsVaultSupport.PunchHoleLocationX);
-        public static int PunchHoleLocationY = (GuideLoginsVaultSupport.PunchHoleLocationY);
-        public static int PunchHoleWidth = (GuideLoginsVaultSupport.PunchHoleWidth);
-        public static int PunchHoleHeight = (GuideLoginsVaultSupport.PunchHoleHeight);
+        public static int PunchHoleLocationX = (GuideLoginsVault.PunchHoleLocationX);
+        public static int PunchHoleLocationY = (GuideLoginsVault.PunchHoleLocationY);
+        public static int PunchHoleWidth = (GuideLoginsVault.PunchHoleWidth);
+        public static int PunchHoleHeight = (GuideLoginsVault.PunchHoleHeight);
 
         public GuideLoginsVaultSupport3Rd()
         {

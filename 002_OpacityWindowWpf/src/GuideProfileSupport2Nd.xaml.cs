@@ -20,14 +20,14 @@ namespace OpacityWindowWpf
         private readonly System.Windows.Shapes.Path PanelGridPath;
 
         /// <summary>
-        /// Copied from GuideProfileSupport once, when the type is initialized, so the cut-out and
+        /// Copied from GuideProfile once, when the type is initialized, so the cut-out and
         /// the dashed ring sit on the same spot. Later changes to either class's statics do not
         /// move this step's hole.
         /// </summary>
-        public static int PunchHoleLocationX = (OpacityWindowWpf.GuideProfileSupport.PunchHoleLocationX);
-        public static int PunchHoleLocationY = (OpacityWindowWpf.GuideProfileSupport.PunchHoleLocationY);
-        public static int PunchHoleWidth = (OpacityWindowWpf.GuideProfileSupport.PunchHoleWidth);
-        public static int PunchHoleHeight = (OpacityWindowWpf.GuideProfileSupport.PunchHoleHeight);
+        public static int PunchHoleLocationX = (OpacityWindowWpf.GuideProfile.PunchHoleLocationX);
+        public static int PunchHoleLocationY = (OpacityWindowWpf.GuideProfile.PunchHoleLocationY);
+        public static int PunchHoleWidth = (OpacityWindowWpf.GuideProfile.PunchHoleWidth);
+        public static int PunchHoleHeight = (OpacityWindowWpf.GuideProfile.PunchHoleHeight);
 
         public GuideProfileSupport2Nd()
         {

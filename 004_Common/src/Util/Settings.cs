@@ -1,0 +1,44 @@
+using System.IO;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Linq;
+
+namespace Util
+{
+    /// <summary>
+    /// Named values kept as one JSON object in a file. Set writes the file at once.
+    /// </summary>
+    public class Settings
+    {
+        private static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings
+        {
+            Converters = { new VersionConverter() }
+        });
+
+        private readonly string path;
+        private JObject values = new JObject();
+
+        public Settings(string path)
+        {
+            this.path = path;
+        }
+
+        public void Load()
+        {
+            values = File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+        }
+
+        public T Get<T>(string key, T defaultValue)
+        {
+            var token = values[key];
+            return token == null || token.Type == JTokenType.Null ? defaultValue : token.ToObject<T>(serializer);
+        }
+
+        public void Set(string key, object value)
+        {
+            values[key] = value == null ? JValue.CreateNull() : JToken.FromObject(value, serializer);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, values.ToString());
+        }
+    }
+}
