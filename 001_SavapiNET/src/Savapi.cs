@@ -7,7 +7,6 @@ using System.Runtime.ExceptionServices;
 using SavapiNET.Reporter;
 using System.Linq;
 using System.Runtime.InteropServices;
-using SavapiNET.MalwareNames;
 
 namespace SavapiNET
 {
