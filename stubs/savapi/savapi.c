@@ -573,47 +573,53 @@ static void oa_scan(const char *path)
     log_msg(LOG_INFO, "on-access: %s %s", action == ACTION_DENY ? "denied" : "allowed", path);
 }
 
+/* The watches are in place before start returns, so no file written after it is missed. */
+static int watch_fd, watch_count, watch_wds[64];
+static char *watch_folders, *watch_names[64];
+
 static void *oa_watch(void *unused)
 {
-    const char *variable = getenv("SAVAPI_OA_WATCH");
-    char *folders = strdup(variable ? variable : ""), *folder, *rest, *names[64];
-    int fd = inotify_init1(IN_NONBLOCK), wds[64], count = 0, i;
     char buffer[8192] __attribute__((aligned(__alignof__(struct inotify_event))));
     (void)unused;
-
-    for (folder = strtok_r(folders, ":", &rest); folder && count < 64; folder = strtok_r(NULL, ":", &rest)) {
-        if ((wds[count] = inotify_add_watch(fd, folder, IN_CLOSE_WRITE | IN_MOVED_TO)) < 0) {
-            log_msg(LOG_ERROR, "on-access: cannot watch %s: %s", folder, strerror(errno));
-            continue;
-        }
-        names[count++] = folder;
-    }
     while (watching) {
-        struct pollfd ready = { fd, POLLIN, 0 };
+        struct pollfd ready = { watch_fd, POLLIN, 0 };
         ssize_t length;
         char *p;
         if (poll(&ready, 1, 100) <= 0) continue;
-        length = read(fd, buffer, sizeof buffer);
+        length = read(watch_fd, buffer, sizeof buffer);
         for (p = buffer; length > 0 && p < buffer + length; p += sizeof(struct inotify_event) + ((struct inotify_event *)p)->len) {
             const struct inotify_event *event = (const struct inotify_event *)p;
             char path[PATH_MAX];
+            int i;
             if (!event->len) continue;
-            for (i = 0; i < count && wds[i] != event->wd; i++)
+            for (i = 0; i < watch_count && watch_wds[i] != event->wd; i++)
                 ;
-            if (i == count) continue;
-            snprintf(path, sizeof path, "%s/%s", names[i], event->name);
+            if (i == watch_count) continue;
+            snprintf(path, sizeof path, "%s/%s", watch_names[i], event->name);
             oa_scan(path);
         }
     }
-    close(fd);
-    free(folders);
+    close(watch_fd);
+    free(watch_folders);
     return NULL;
 }
 
 int SAVAPI_OA_start_scan(void)
 {
+    const char *variable = getenv("SAVAPI_OA_WATCH");
+    char *folder, *rest;
     if (!oa_count) return NOT_INITIALIZED;
     if (watching) return SUCCESS;
+    watch_fd = inotify_init1(IN_NONBLOCK);
+    watch_folders = strdup(variable ? variable : "");
+    watch_count = 0;
+    for (folder = strtok_r(watch_folders, ":", &rest); folder && watch_count < 64; folder = strtok_r(NULL, ":", &rest)) {
+        if ((watch_wds[watch_count] = inotify_add_watch(watch_fd, folder, IN_CLOSE_WRITE | IN_MOVED_TO)) < 0) {
+            log_msg(LOG_ERROR, "on-access: cannot watch %s: %s", folder, strerror(errno));
+            continue;
+        }
+        watch_names[watch_count++] = folder;
+    }
     watching = 1;
     pthread_create(&watcher, NULL, oa_watch, NULL);
     log_msg(LOG_INFO, "on-access scanning started");
