@@ -255,9 +255,9 @@ namespace SavapiHelper
             try
             {
                 Savapi.Initialize(productId,
-                                  ProtectionCloud.GlobalProtectionCloud,
-                                  OnAccessScan.Yes,
-                                  EngineReloadHandling.DetectionWithFullvoicefile);
+                                  ProtectionCloud.Enabled,
+                                  OnAccessScan.Enabled,
+                                  EngineReloadHandling.Automatic);
             }
             catch (Exception ex)
             {
@@ -563,7 +563,12 @@ namespace SavapiHelper
         [Description("Event that occurs in a background thread upon each file detection during a scan.")]
         private void OnReportFileStatus(object sender, FileStatusEventArgs e)
         {
-
+            var status = e.FileStatusData;
+            HistoryFile.TotalScanned = ++filesScanned;
+            if(status.ScanAnswer == ScanStatus.ScanFileInfected)
+            {
+                HistoryFile.IssueFiles.Add(CreateFileStatusDataSer(status.ScanAnswer, status.FileDetails.Name, status.MalwareInfo.Name, status.MalwareInfo.Type, status.MalwareInfo.Message));
+            }
         }
 
         [Description("Event that occurs in savapi when signature database is either updating or updated.")]
@@ -571,7 +576,7 @@ namespace SavapiHelper
         {
             switch(e.ReloadEvent)
             {
-                case ReloadEvent.ReloadSuccess:
+                case ReloadEvent.SignalReloadDone:
                     CurrentAvState = AppState.ReloadEngineEnded;
                     if(SavapiSettings != null)
                     {
@@ -589,7 +594,7 @@ namespace SavapiHelper
                     {
                     }
                     break;
-                case ReloadEvent.ReloadStarting:
+                case ReloadEvent.ReloadStarted:
                     CurrentAvState = AppState.ReloadingEngine;
                     break;
             }

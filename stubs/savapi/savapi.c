@@ -243,7 +243,10 @@ static int name_matches(const char *path, const char *pattern)
     return !pattern || !*pattern || fnmatch(pattern, name ? name + 1 : path, FNM_CASEFOLD) == 0;
 }
 
-static void scan_folder(instance *inst, const char *folder, const char *pattern)
+/* Goes down into subfolders on the same file system only, and scans regular files only, so
+ * no device, pipe or socket is read. A file that cannot be looked at is still tried, and its
+ * error reported. */
+static void scan_folder(instance *inst, const char *folder, const char *pattern, dev_t device)
 {
     struct dirent *entry;
     DIR *dir = opendir(folder);
@@ -258,10 +261,10 @@ static void scan_folder(instance *inst, const char *folder, const char *pattern)
         char *path;
         if (!strcmp(entry->d_name, ".") || !strcmp(entry->d_name, "..")) continue;
         path = malloc(strlen(folder) + strlen(entry->d_name) + 2);
-        sprintf(path, "%s/%s", folder, entry->d_name);
-        if (lstat(path, &info) == 0 && S_ISDIR(info.st_mode))
-            scan_folder(inst, path, pattern);
-        else if (name_matches(path, pattern))
+        sprintf(path, "%s%s%s", folder, folder[strlen(folder) - 1] == '/' ? "" : "/", entry->d_name);
+        if (lstat(path, &info) == 0 && S_ISDIR(info.st_mode)) {
+            if (info.st_dev == device) scan_folder(inst, path, pattern, device);
+        } else if (name_matches(path, pattern) && (stat(path, &info) != 0 || S_ISREG(info.st_mode)))
             scan_file(inst, path);
         free(path);
     }
@@ -462,8 +465,8 @@ int SAVAPI_scan(instance *inst, const char *target, const char *pattern)
 {
     struct stat info;
     char *path;
+    int status;
     if (!inst || !target) return INVALID_PARAMETER;
-    inst->abort = 0;
     path = copy_path(target);
     if (stat(path, &info) != 0) {
         log_msg(LOG_ERROR, "cannot scan %s: %s", path, strerror(errno));
@@ -471,11 +474,14 @@ int SAVAPI_scan(instance *inst, const char *target, const char *pattern)
         return FILE_OPEN_FAILED;
     }
     if (S_ISDIR(info.st_mode))
-        scan_folder(inst, path, pattern);
+        scan_folder(inst, path, pattern, info.st_dev);
     else if (name_matches(path, pattern))
         scan_file(inst, path);
     free(path);
-    return inst->abort ? SCAN_ABORTED : SUCCESS;
+    /* An abort asked for before the scan began ends it too; it is spent once the scan ends. */
+    status = inst->abort ? SCAN_ABORTED : SUCCESS;
+    inst->abort = 0;
+    return status;
 }
 
 int SAVAPI_abort_scan(instance *inst)

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Reflection;
 
 namespace Setup
 {
@@ -14,5 +17,34 @@ namespace Setup
         /// </summary>
         public static string DocumentsFolder { get; set; } =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), LabelSetup.LabelName);
+
+        /// <summary>
+        /// The program's settings file.
+        /// </summary>
+        public static string SettingsFile => Path.Combine(DocumentsFolder, LabelSetup.LabelNameNoSpace + ".settings");
+
+        /// <summary>
+        /// The hardware address of the first working network interface of this machine.
+        /// </summary>
+        public static string ComputerId =>
+            NetworkInterface.GetAllNetworkInterfaces()
+                            .Where(nic => nic.OperationalStatus == OperationalStatus.Up && nic.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                            .Select(nic => nic.GetPhysicalAddress().ToString())
+                            .FirstOrDefault(address => address.Length > 0) ?? string.Empty;
+
+        /// <summary>
+        /// The licence key the user registered, kept in the program's settings; null when none is.
+        /// </summary>
+        public static object RegisteredKey
+        {
+            get
+            {
+                var settings = new Util.Settings(SettingsFile);
+                settings.Load();
+                return settings.Get<string>("RegisteredKey", null);
+            }
+        }
+
+        public static string VersionString => (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
     }
 }

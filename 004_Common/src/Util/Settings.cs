@@ -15,6 +15,7 @@ namespace Util
             Converters = { new VersionConverter() }
         });
 
+        private readonly object sync = new object();
         private readonly string path;
         private JObject values = new JObject();
 
@@ -25,20 +26,30 @@ namespace Util
 
         public void Load()
         {
-            values = File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+            lock (sync)
+            {
+                values = File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+            }
         }
 
         public T Get<T>(string key, T defaultValue)
         {
-            var token = values[key];
+            JToken token;
+            lock (sync)
+            {
+                token = values[key];
+            }
             return token == null || token.Type == JTokenType.Null ? defaultValue : token.ToObject<T>(serializer);
         }
 
         public void Set(string key, object value)
         {
-            values[key] = value == null ? JValue.CreateNull() : JToken.FromObject(value, serializer);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, values.ToString());
+            lock (sync)
+            {
+                values[key] = value == null ? JValue.CreateNull() : JToken.FromObject(value, serializer);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, values.ToString());
+            }
         }
     }
 }
