@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using SavapiHelper;
 using SavapiNET;
@@ -15,9 +16,16 @@ namespace Tests
     {
         public const string Eicar = @"X5O!P%@AP[4\PZX54(P^)7CC)7}$EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*";
 
+        /// <summary>
+        /// Folders the engine watches on access: one of temporary files, and one inside the
+        /// program's own folder, whose files are on the special-files white list.
+        /// </summary>
+        public static readonly string Watched = Engine.NewFolder();
+        public static readonly string WatchedOwnFolder = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "watched")).FullName;
+
         public ScannerFixture()
         {
-            Engine.NewFolder();
+            Environment.SetEnvironmentVariable("SAVAPI_OA_WATCH", Watched + ":" + WatchedOwnFolder);
             Manager = new SavapiScanner(null);
             Manager.InitializeSavapi();
         }

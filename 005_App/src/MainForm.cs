@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using ApiSup.Models;
 using SavapiHelper;
 using SavapiNET;
 using Setup;
@@ -9,8 +10,8 @@ using Util;
 namespace App
 {
     /// <summary>
-    /// The program's main window: the engine's state and versions, manual scans and what they
-    /// found.
+    /// The program's main window: the engine's state and versions, on-access protection,
+    /// manual scans, and the threats found, which can be cleaned.
     /// </summary>
     public class MainForm : Form
     {
@@ -23,7 +24,8 @@ namespace App
         private readonly Label summary = new Label { AutoSize = true };
         private readonly ComboBox scanType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly TextBox folder = new TextBox { Width = 300 };
-        private readonly ListBox found = new ListBox { Dock = DockStyle.Fill };
+        private readonly CheckBox protection = new CheckBox { Text = "On-access protection", AutoSize = true };
+        private readonly ListBox found = new ListBox { Dock = DockStyle.Fill, FormattingEnabled = true };
         private SavapiScanner scanner;
         private GuideHost guideHost;
 
@@ -40,10 +42,17 @@ namespace App
             scan.Click += (s, e) => StartScan();
             var abort = new Button { Text = "Abort" };
             abort.Click += (s, e) => scanner?.AbortScan();
+            var clean = new Button { Text = "Clean" };
+            clean.Click += (s, e) => CleanSelected();
             var scanBar = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            scanBar.Controls.AddRange(new Control[] { scanType, folder, scan, abort });
+            scanBar.Controls.AddRange(new Control[] { scanType, folder, scan, abort, clean });
+            found.Format += (s, e) =>
+            {
+                var issue = (FoundIssuesFileStatusData)e.ListItem;
+                e.Value = $"{issue.FileDetails.Name}  {issue.MalwareInfo.Name}  {issue.Action}" + (issue.CleanResult == SavapiScanner.CleanAction.Ignore ? string.Empty : $" -> {issue.CleanResult}");
+            };
             var engineInfo = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true, FlowDirection = FlowDirection.TopDown };
-            engineInfo.Controls.AddRange(new Control[] { state, versions, expiration, summary });
+            engineInfo.Controls.AddRange(new Control[] { state, versions, expiration, protection, summary });
             Controls.AddRange(new Control[] { found, scanBar, engineInfo, menu });
             MainMenuStrip = menu;
 
@@ -61,11 +70,18 @@ namespace App
             Savapi.SavapiSdkBinPath = AppDomain.CurrentDomain.BaseDirectory;
             scanner = new SavapiScanner(this);
             scanner.SavapiStateChanged += (s, appState) => BeginInvoke((Action)(() => ShowState(appState)));
+            SavapiScanner.ApThreatFound += issue => BeginInvoke((Action)(() => found.Items.Add(issue)));
             try
             {
                 scanner.InitializeSavapi();
                 ShowState(scanner.CurrentAvState);
                 expiration.Text = "Key expiration: " + (Savapi.GetKeyExpiration() ?? "none");
+                protection.Checked = SavapiScanner.OaScanner();
+                protection.CheckedChanged += (s, e) =>
+                {
+                    SavapiScanner.SavapiSettings.ApEnabled = protection.Checked;
+                    SavapiScanner.OaScanner();
+                };
             }
             catch (Exception ex)
             {
@@ -82,10 +98,14 @@ namespace App
             var history = SavapiScanner.HistoryFile;
             summary.Text = $"Last scan: {history.TotalScanned} files scanned, {history.IssueFiles.Count} found{(scanner.WasScanAborted ? ", aborted" : string.Empty)}";
             found.Items.Clear();
-            foreach (var issue in history.IssueFiles)
-            {
-                found.Items.Add($"{issue.FileDetails.Name}  {issue.MalwareInfo.Name}");
-            }
+            found.Items.AddRange(history.IssueFiles.ToArray());
+        }
+
+        private void CleanSelected()
+        {
+            if (!(found.SelectedItem is FoundIssuesFileStatusData issue)) return;
+            SavapiScanner.CleanFile(issue);
+            found.Items[found.SelectedIndex] = issue;
         }
 
         private void StartScan()
