@@ -135,19 +135,8 @@ namespace Tests
         public void RestartEngine_picks_up_a_changed_signature_file()
         {
             Initialize(vdf);
-            var events = new List<ReloadEvent>();
-            EventHandler<ReloadEngineEventArgs> handler = (s, e) => events.Add(e.ReloadEvent);
-            Savapi.EngineReloaded += handler;
-            try
-            {
-                WriteVdf(vdf, "4.0.0.0", "Virus.Gamma");
-                Savapi.RestartEngine();
-            }
-            finally
-            {
-                Savapi.EngineReloaded -= handler;
-            }
-            Assert.Equal("ReloadStarted SignalReloadDone", string.Join(" ", events));
+            WriteVdf(vdf, "4.0.0.0", "Virus.Gamma");
+            Assert.Equal("ReloadStarted SignalReloadDone", ReloadEvents(Savapi.RestartEngine));
             Assert.Equal(new Version(4, 0, 0, 0), Savapi.VdfVersion);
             Assert.Equal(ScanStatus.ScanFileInfected, ScanOne(Savapi.CreateScanner(), "Virus.Gamma"));
         }
@@ -156,23 +145,10 @@ namespace Tests
         public void ReloadEngine_renews_scanners_made_before_it()
         {
             Initialize(vdf);
-            var events = new List<ReloadEvent>();
-            EventHandler<ReloadEngineEventArgs> handler = (s, e) => events.Add(e.ReloadEvent);
             var scanner = Savapi.CreateScanner();
             Assert.Equal(ScanStatus.ScanFileClean, ScanOne(scanner, "Virus.Gamma", dispose: false));
-            Savapi.EngineReloaded += handler;
-            Scanner.EngineReload += handler;
-            try
-            {
-                WriteVdf(vdf, "5.0.0.0", "Virus.Gamma");
-                Savapi.ReloadEngine();
-            }
-            finally
-            {
-                Savapi.EngineReloaded -= handler;
-                Scanner.EngineReload -= handler;
-            }
-            Assert.Equal("ReloadStarted ReinitializeScanner SignalReloadDone", string.Join(" ", events));
+            WriteVdf(vdf, "5.0.0.0", "Virus.Gamma");
+            Assert.Equal("ReloadStarted ReinitializeScanner SignalReloadDone", ReloadEvents(Savapi.ReloadEngine));
             Assert.Equal(new Version(5, 0, 0, 0), Savapi.VdfVersion);
             Assert.Equal(ScanStatus.ScanFileInfected, ScanOne(scanner, "Virus.Gamma"));
         }
@@ -211,6 +187,27 @@ namespace Tests
             Assert.Equal(Path.Combine(folder, "malware_names.txt"), file);
             Assert.Equal(new[] { "Worm.Alpha", "Trojan.Beta" }, File.ReadAllLines(file));
             Assert.Null(Savapi.GetKeyExpiration());
+        }
+
+        /// <summary>
+        /// The reload events that Savapi and the scanners are sent while reload runs.
+        /// </summary>
+        private static string ReloadEvents(Action reload)
+        {
+            var events = new List<ReloadEvent>();
+            EventHandler<ReloadEngineEventArgs> handler = (s, e) => events.Add(e.ReloadEvent);
+            Savapi.EngineReloaded += handler;
+            Scanner.EngineReload += handler;
+            try
+            {
+                reload();
+            }
+            finally
+            {
+                Savapi.EngineReloaded -= handler;
+                Scanner.EngineReload -= handler;
+            }
+            return string.Join(" ", events);
         }
 
         [DllImport("libc")]

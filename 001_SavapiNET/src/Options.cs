@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -56,26 +57,26 @@ namespace SavapiNET
 
         public uint ArchiveMaxCount
         {
-            get => uint.Parse(SavapiGetString(SAVAPI_OPTION_ARCHIVE_MAX_COUNT));
-            set => SavapiSetString(SAVAPI_OPTION_ARCHIVE_MAX_COUNT, value.ToString(CultureInfo.InvariantCulture));
+            get => GetUInt(SAVAPI_OPTION_ARCHIVE_MAX_COUNT);
+            set => SetNumber(SAVAPI_OPTION_ARCHIVE_MAX_COUNT, value);
         }
 
         public uint ArchiveMaxRatio
         {
-            get => uint.Parse(SavapiGetString(SAVAPI_OPTION_ARCHIVE_MAX_RATIO));
-            set => SavapiSetString(SAVAPI_OPTION_ARCHIVE_MAX_RATIO, value.ToString(CultureInfo.InvariantCulture));
+            get => GetUInt(SAVAPI_OPTION_ARCHIVE_MAX_RATIO);
+            set => SetNumber(SAVAPI_OPTION_ARCHIVE_MAX_RATIO, value);
         }
 
         public uint ArchiveMaxRecursion
         {
-            get => uint.Parse(SavapiGetString(SAVAPI_OPTION_ARCHIVE_MAX_RECURSION));
-            set => SavapiSetString(SAVAPI_OPTION_ARCHIVE_MAX_RECURSION, value.ToString(CultureInfo.InvariantCulture));
+            get => GetUInt(SAVAPI_OPTION_ARCHIVE_MAX_RECURSION);
+            set => SetNumber(SAVAPI_OPTION_ARCHIVE_MAX_RECURSION, value);
         }
 
         public ulong ArchiveMaxSize
         {
             get => ulong.Parse(SavapiGetString(SAVAPI_OPTION_ARCHIVE_MAX_SIZE));
-            set => SavapiSetString(SAVAPI_OPTION_ARCHIVE_MAX_SIZE, value.ToString(CultureInfo.InvariantCulture));
+            set => SetNumber(SAVAPI_OPTION_ARCHIVE_MAX_SIZE, value);
         }
 
         public bool Fpc
@@ -86,8 +87,8 @@ namespace SavapiNET
 
         public uint FpcTimeout
         {
-            get => uint.Parse(SavapiGetString(SAVAPI_OPTION_FPC_TIMEOUT));
-            set => SavapiSetString(SAVAPI_OPTION_FPC_TIMEOUT, value.ToString(CultureInfo.InvariantCulture));
+            get => GetUInt(SAVAPI_OPTION_FPC_TIMEOUT);
+            set => SetNumber(SAVAPI_OPTION_FPC_TIMEOUT, value);
         }
 
         public bool HeuristicMacroDetection
@@ -98,8 +99,8 @@ namespace SavapiNET
 
         public uint HeuristicLevel
         {
-            get => uint.Parse(SavapiGetString(SAVAPI_OPTION_HEUR_LEVEL));
-            set => SavapiSetString(SAVAPI_OPTION_HEUR_LEVEL, value.ToString(CultureInfo.InvariantCulture));
+            get => GetUInt(SAVAPI_OPTION_HEUR_LEVEL);
+            set => SetNumber(SAVAPI_OPTION_HEUR_LEVEL, value);
         }
 
         public string ApcFileExtensionsPolicy
@@ -153,5 +154,9 @@ namespace SavapiNET
         private bool GetBool(int option) => SavapiGetString(option) == "1";
 
         private void SetBool(int option, bool value) => SavapiSetString(option, value ? "1" : "0");
+
+        private uint GetUInt(int option) => uint.Parse(SavapiGetString(option));
+
+        private void SetNumber(int option, IFormattable value) => SavapiSetString(option, value.ToString(null, CultureInfo.InvariantCulture));
     }
 }
