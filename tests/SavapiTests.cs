@@ -70,6 +70,14 @@ namespace Tests
         }
 
         [Fact]
+        public void A_signature_that_straddles_two_reads_of_a_large_file_is_found()
+        {
+            Initialize(vdf);
+            var content = new string('a', (1 << 20) - 4) + "Worm.Alpha" + new string('b', 1 << 20);
+            Assert.Equal(ScanStatus.ScanFileInfected, ScanOne(Savapi.CreateScanner(), content));
+        }
+
+        [Fact]
         public void ScanDirectory_with_a_pattern_scans_only_matching_files()
         {
             Initialize(vdf);

@@ -190,10 +190,11 @@ static int callback(instance *inst, int type, void *data)
 /* Scans one file and reports it; returns whether it is infected. */
 static int scan_file(instance *inst, const char *path)
 {
+    enum { CHUNK = 1 << 20 };
     file_details details = { path, 0, 0 };
     const signature *found = NULL;
-    unsigned char *content = NULL;
-    size_t size = 0, capacity = 0, got, i;
+    unsigned char *buffer;
+    size_t have = 0, keep = 0, got, i;
     char message[512];
     engine *e;
     FILE *f;
@@ -206,20 +207,27 @@ static int scan_file(instance *inst, const char *path)
         callback(inst, CB_ERROR, &error);
         return 0;
     }
-    do {
-        if (size == capacity) content = realloc(content, capacity = capacity ? capacity * 2 : 65536);
-        got = fread(content + size, 1, capacity - size, f);
-        size += got;
-    } while (got > 0);
-    fclose(f);
-
     pthread_mutex_lock(&lock);
     e = inst->eng;
     if (e) e->refs++;
     pthread_mutex_unlock(&lock);
-    for (i = 0; e && !found && i < e->count; i++)
-        if (memmem(content, size, e->sigs[i].bytes, e->sigs[i].length)) found = &e->sigs[i];
-    free(content);
+    for (i = 0; e && i < e->count; i++)
+        if (e->sigs[i].length - 1 > keep) keep = e->sigs[i].length - 1;
+
+    /* Read in chunks; the tail of one chunk is kept before the next, so a signature that
+     * straddles two chunks is still found. */
+    buffer = malloc(keep + CHUNK);
+    while (e && !found && (got = fread(buffer + have, 1, CHUNK, f)) > 0) {
+        have += got;
+        for (i = 0; !found && i < e->count; i++)
+            if (memmem(buffer, have, e->sigs[i].bytes, e->sigs[i].length)) found = &e->sigs[i];
+        if (have > keep) {
+            memmove(buffer, buffer + have - keep, keep);
+            have = keep;
+        }
+    }
+    free(buffer);
+    fclose(f);
 
     if (found) {
         file_status status = { details, 1, found->name, found->type, message };
