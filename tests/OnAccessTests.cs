@@ -128,11 +128,7 @@ namespace Tests
 
         private static void WaitFor(Func<bool> condition)
         {
-            for (var waited = 0; !condition(); waited += 50)
-            {
-                Assert.True(waited < 5000, "timed out");
-                Thread.Sleep(50);
-            }
+            Assert.True(SpinWait.SpinUntil(condition, 5000), "timed out");
         }
     }
 }
