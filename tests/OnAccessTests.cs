@@ -109,6 +109,7 @@ namespace Tests
                 Savapi.OnAccessScannerUninitCallback -= handler;
             }
             Assert.Equal(16, ended);
+            Assert.False(Savapi.IsOnAccessInitialized);
         }
 
         private void OnInstance(object sender, OnAccessInstanceEventArgs args)

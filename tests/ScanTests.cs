@@ -58,6 +58,10 @@ namespace Tests
             Assert.Equal(Savapi.VdfVersion.ToString(), HistoryFile.DefinitionsVersion);
             Assert.True(HistoryFile.Duration >= TimeSpan.Zero);
             Assert.True(DateTime.Now - SavapiScanner.SavapiSettings.LastScan < TimeSpan.FromMinutes(1));
+            Assert.Contains(SavapiScanner.Quarantine.Items, item => item.OriginalPath == infected);
+            CleanFile(issue);
+            Assert.False(File.Exists(infected));
+            Assert.Contains(SavapiScanner.Quarantine.Items, item => item.OriginalPath == infected);
         }
 
         [Fact]

@@ -626,7 +626,8 @@ namespace SavapiNET
                 NativeMethods.FreeLibrary(savapiModuleHandle);
             }
             Scanner.DisposeSyncStructures();
-            // oaInitialized and apcInitialized are not cleared here.
+            oaInitialized = false;
+            apcInitialized = false;
             globalInitProperties = null;
         }
 

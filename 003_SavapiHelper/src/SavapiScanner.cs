@@ -567,7 +567,16 @@ namespace SavapiHelper
             HistoryFile.TotalScanned = ++filesScanned;
             if(status.ScanAnswer == ScanStatus.ScanFileInfected)
             {
-                HistoryFile.IssueFiles.Add(CreateFileStatusDataSer(status.ScanAnswer, status.FileDetails.Name, status.MalwareInfo.Name, status.MalwareInfo.Type, status.MalwareInfo.Message));
+                var foundIssue = CreateFileStatusDataSer(status.ScanAnswer, status.FileDetails.Name, status.MalwareInfo.Name, status.MalwareInfo.Type, status.MalwareInfo.Message);
+                HistoryFile.IssueFiles.Add(foundIssue);
+                try
+                {
+                    Quarantine?.Add(foundIssue);
+                }
+                catch(Exception)
+                {
+
+                }
             }
         }
 
