@@ -869,18 +869,7 @@ namespace SavapiHelper
                         historyFile.CleanedCount = 1;
                     }
 
-                    if(History != null)
-                    {
-                        History.Add(historyFile);
-                        try
-                        {
-                            History.Save();
-                        }
-                        catch(Exception ex)
-                        {
-                            Util.LoggerSavapi.Write($"CLEAN FILE(): FAILED TO SAVE HISTORY FILE: {ex.Message}");
-                        }
-                    }
+                    AddToHistory(historyFile, "CLEAN FILE()");
                 }
                 catch(Exception ex)
                 {
@@ -918,6 +907,23 @@ namespace SavapiHelper
             }
 
             Util.LoggerSavapi.Write($"FILE: {filePath} FINISHED ");
+        }
+
+        [Description("Adds a scan's record to the history and saves it; a failed save is logged.")]
+        public static void AddToHistory(HistoryFile historyFile, string caller)
+        {
+            if(History != null)
+            {
+                History.Add(historyFile);
+                try
+                {
+                    History.Save();
+                }
+                catch(Exception ex)
+                {
+                    Util.LoggerSavapi.Write($"{caller}: FAILED TO SAVE HISTORY FILE: {ex.Message}");
+                }
+            }
         }
 
         public static bool QuarantineFile(FoundIssuesFileStatusData data)

@@ -96,24 +96,10 @@ namespace App
             versions.Text = Savapi.EngineVersion.Replace(Environment.NewLine, ", ");
             if (appState != SavapiScanner.AppState.ScanFinished) return;
             var history = SavapiScanner.HistoryFile;
-            KeepInHistory(history);
+            SavapiScanner.AddToHistory(history, "SCAN FINISHED");
             summary.Text = $"Last scan: {history.TotalScanned} files scanned, {history.IssueFiles.Count} found{(scanner.WasScanAborted ? ", aborted" : string.Empty)}";
             found.Items.Clear();
             found.Items.AddRange(history.IssueFiles.ToArray());
-        }
-
-        private static void KeepInHistory(HistoryFile history)
-        {
-            if (SavapiScanner.History == null) return;
-            SavapiScanner.History.Add(history);
-            try
-            {
-                SavapiScanner.History.Save();
-            }
-            catch (Exception ex)
-            {
-                LoggerSavapi.Write($"SCAN FINISHED: FAILED TO SAVE HISTORY FILE: {ex.Message}");
-            }
         }
 
         private void CleanSelected()
