@@ -86,12 +86,16 @@ namespace Tests
                 Savapi.OnAccessStopScan();
                 Savapi.OnAccessStopScan();
                 Savapi.OnAccessStartScan();
+                Savapi.OnAccessStopScan();
+                Savapi.Uninitialize();
+                Assert.False(Savapi.OnAccessStartScan());
             }
             finally
             {
                 Savapi.ApStateChanged -= handler;
             }
-            Assert.Equal(new[] { false, true }, states);
+            Assert.Equal(new[] { false, true, false }, states);
+            Assert.False(Savapi.IsOaAccessEnabled);
         }
 
         [Fact]
@@ -99,16 +103,25 @@ namespace Tests
         {
             var ended = 0;
             EventHandler<OnAccessInstanceEventArgs> handler = (s, e) => Interlocked.Increment(ref ended);
+            EventHandler<OnAccessInstanceEventArgs> noScanner = (s, e) => e.scanner = null;
             Savapi.OnAccessScannerUninitCallback += handler;
             try
             {
+                Savapi.Uninitialize();
+                Assert.False(Savapi.IsOaAccessEnabled);
+
+                // Instances whose init subscriber set no scanner are ended too.
+                Savapi.OnAccessScannerInitCallback += noScanner;
+                Initialize(WriteVdf(NewFolder(), "1.0.0.0", "Worm.Alpha"), onAccessScan: OnAccessScan.Enabled);
+                Assert.True(Savapi.OnAccessCreateScanners());
                 Savapi.Uninitialize();
             }
             finally
             {
                 Savapi.OnAccessScannerUninitCallback -= handler;
+                Savapi.OnAccessScannerInitCallback -= noScanner;
             }
-            Assert.Equal(16, ended);
+            Assert.Equal(32, ended);
             Assert.False(Savapi.IsOnAccessInitialized);
         }
 

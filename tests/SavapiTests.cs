@@ -162,6 +162,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ReloadEngine_that_fails_signals_the_end_and_throws()
+        {
+            Initialize(vdf);
+            File.Delete(Path.Combine(vdf, "savapi.vdf"));
+            SavapiException failure = null;
+            Assert.Equal("ReloadStarted ReleaseScannerForEngineReload SignalReloadDone", ReloadEvents(() => failure = Assert.Throws<SavapiException>(() => Savapi.ReloadEngine())));
+            Assert.Equal(Status.VdfNotFound, failure.Code);
+        }
+
+        [Fact]
         public void Logger_handlers_get_the_engine_messages_at_the_level_set()
         {
             var messages = new List<LoggerEventArgs>();

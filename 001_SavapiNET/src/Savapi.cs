@@ -410,15 +410,17 @@ namespace SavapiNET
         private static int OnAccessUninitCallback(IntPtr savapi_fd)
         {
             onAccessPtrScannersMutex.WaitOne();
-            // Find returns null when the descriptor was never registered. The record is also left
-            // in the list after its scanner is disposed.
+            // Find returns null when the descriptor was never registered. The record is removed,
+            // so a descriptor value the engine uses again finds only its new scanner.
             var uninitScanner = onAccessPtrScanners.Find(val => val.savapi_fd == savapi_fd);
+            onAccessPtrScanners.Remove(uninitScanner);
             onAccessPtrScannersMutex.ReleaseMutex();
+            if (uninitScanner == null) return 0;
             // Disposes the scanner after the uninit subscribers have run, so they still see a live
-            // instance.
+            // instance. The init subscribers may have set none.
             var args = new OnAccessInstanceEventArgs(ref uninitScanner.scanner);
             OnAccessScannerUninitCallback.SafeInvoke(null, args);
-            uninitScanner.scanner.Dispose();
+            uninitScanner.scanner?.Dispose();
             return 0;
         }
 
@@ -431,8 +433,9 @@ namespace SavapiNET
             // The delegates are stored in static fields before the native call so they outlive it.
             oaInitCallback = OnAccessInitCallback;
             oaUninitCallback = OnAccessUninitCallback;
-            // A new Mutex is created on every call without disposing the previous one.
-            onAccessPtrScannersMutex = new Mutex();
+            // One Mutex serves every call until Uninitialize disposes it, so the callbacks of all
+            // instances are serialized by the same one.
+            onAccessPtrScannersMutex = onAccessPtrScannersMutex ?? new Mutex();
 
             var res = NativeMethods.SAVAPI_OA_create_instances(oaInitCallback, oaUninitCallback);
             // The result is recorded before CheckResult, because CheckResult exceptions are logged
@@ -460,9 +463,9 @@ namespace SavapiNET
             {
                 LoggingHelper.TraceMessage($"OnAccessStartScan IsOaAccessEnabled = {IsOaAccessEnabled}");
                 res = NativeMethods.SAVAPI_OA_start_scan();
-                // Set to true whatever the native result was. The state change is raised through
-                // ApStateChanged.
-                IsOaAccessEnabled = true;
+                // Set to true only when the native start succeeded. The state change is raised
+                // through ApStateChanged.
+                if (res == Status.Success) IsOaAccessEnabled = true;
                 LoggingHelper.TraceMessage($"IsOaAccessEnabled? {IsOaAccessEnabled}");
                 try
                 {
@@ -515,7 +518,7 @@ namespace SavapiNET
         }
 
         /// <summary>
-        /// Reloads the engine. With better control.
+        /// Reloads the engine. With better control. In case of failure, exception SavapiException is thrown.
         /// </summary>
         public static void ReloadEngine()
         {
@@ -541,9 +544,11 @@ namespace SavapiNET
             {
                 if (status != Status.Success)
                 {
-                    // On failure the scanners are released, but SignalReloadDone is not raised.
+                    // On failure the scanners are released, SignalReloadDone is raised and the failure
+                    // is thrown, as in RestartEngine.
                     Scanner.EngineReload.SafeInvoke(null, new ReloadEngineEventArgs(ReloadEvent.ReleaseScannerForEngineReload));
-                    return;
+                    EngineReloaded.SafeInvoke(null, new ReloadEngineEventArgs(ReloadEvent.SignalReloadDone));
+                    throw new SavapiException(status);
                 }
 
                 // if reload succeeded, notify the scanners to reinitialize, and the GUI to unlock
@@ -596,8 +601,9 @@ namespace SavapiNET
                 if (oaInitialized)
                 {
                     CheckResult(NativeMethods.SAVAPI_OA_uninitialize());
-                    // Disposes the mutex from the most recent OnAccessCreateScanners call.
+                    // Disposes the mutex of OnAccessCreateScanners; the next call makes a new one.
                     onAccessPtrScannersMutex.Dispose();
+                    onAccessPtrScannersMutex = null;
                 }
             }
             catch (Exception e)
@@ -621,13 +627,15 @@ namespace SavapiNET
 
             if (savapiModuleHandle != IntPtr.Zero)
             {
-                // Freed after SAVAPI_uninitialize so the native code is unloaded last. The handle
-                // is not reset to zero afterwards.
+                // Freed after SAVAPI_uninitialize so the native code is unloaded last.
                 NativeMethods.FreeLibrary(savapiModuleHandle);
+                savapiModuleHandle = IntPtr.Zero;
             }
             Scanner.DisposeSyncStructures();
             oaInitialized = false;
             apcInitialized = false;
+            // The native uninitialize has stopped on-access scanning.
+            IsOaAccessEnabled = false;
             globalInitProperties = null;
         }
 
