@@ -65,6 +65,11 @@ namespace SavapiNET
         /// </summary>
         private readonly object instanceLock = new object();
 
+        /// <summary>
+        /// Held by an abort and by a release, so an abort never reaches a released instance.
+        /// </summary>
+        private readonly object releaseLock = new object();
+
         private IntPtr instance;
 
         public ScannerUserData userData = new ScannerUserData();
@@ -129,9 +134,16 @@ namespace SavapiNET
             }
         }
 
+        /// <summary>
+        /// Ends a running scan. A released instance, as after Dispose, has nothing to abort.
+        /// </summary>
         public void AbortScan()
         {
-            Savapi.CheckResult(NativeMethods.SAVAPI_abort_scan(instance));
+            lock (releaseLock)
+            {
+                if (instance == IntPtr.Zero) return;
+                Savapi.CheckResult(NativeMethods.SAVAPI_abort_scan(instance));
+            }
         }
 
         public void Dispose()
@@ -155,9 +167,12 @@ namespace SavapiNET
 
         private void ReleaseInstance()
         {
-            if (instance == IntPtr.Zero) return;
-            NativeMethods.SAVAPI_release_instance(instance);
-            instance = IntPtr.Zero;
+            lock (releaseLock)
+            {
+                if (instance == IntPtr.Zero) return;
+                NativeMethods.SAVAPI_release_instance(instance);
+                instance = IntPtr.Zero;
+            }
         }
 
         private void OnEngineReload(object sender, ReloadEngineEventArgs e)

@@ -539,9 +539,10 @@ namespace SavapiHelper
         public void AbortScan()
         {
             ScanAbortRequestReceived = true;
-            if(scanner == null) return;
+            var activeScanner = scanner;
+            if(activeScanner == null) return;
             ScannerToken?.Cancel();
-            scanner.AbortScan();
+            activeScanner.AbortScan();
             WasScanAborted = true;
         }
 
@@ -727,7 +728,13 @@ namespace SavapiHelper
             var filePath = fileStatusEventArgs.OnAccessFileResult.Filename;
             lock(lockReport)
             {
-                RemoveItem(infectedFiles, out FoundIssuesFileStatusData data);
+                // Takes this file's entry; the entries of files other instances reported go back.
+                FoundIssuesFileStatusData data = null;
+                for(var left = infectedFiles.Count; data == null && left > 0 && RemoveItem(infectedFiles, out FoundIssuesFileStatusData taken); left--)
+                {
+                    if(taken.FileDetails.Name == StringExtensions.SquashPath(filePath, MaxPath)) data = taken;
+                    else AddItem(infectedFiles, taken);
+                }
 
                 string malwareName = data != null ? data.MalwareInfo.Name : string.Empty;
 
