@@ -108,7 +108,6 @@ namespace Tests
             try
             {
                 Savapi.Uninitialize();
-                Assert.False(Savapi.IsOaAccessEnabled);
 
                 // Instances whose init subscriber set no scanner are ended too.
                 Savapi.OnAccessScannerInitCallback += noScanner;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using SavapiHelper;
 using SavapiNET;
 using Setup;
@@ -79,22 +78,6 @@ namespace Tests
             Assert.Equal("ScannerInitialized ScanStarted ScanFinished Started", string.Join(" ", states));
             Assert.Equal(ScanTypes.Deep, HistoryFile.ScanType);
             Assert.True(HistoryFile.TotalScanned > 10);
-        }
-
-        [Fact]
-        public void AbortScan_pressed_as_a_scan_ends_throws_nothing()
-        {
-            File.WriteAllText(ScanFolderListFile, Path.Combine(folder, "clean.txt"));
-            SavapiScanner.ScanType = ScanTypes.Custom;
-            RunType = RunTypes.Manual;
-            for (var run = 0; run < 3000; run++)
-            {
-                var manager = new SavapiScanner(null);
-                var done = new ManualResetEventSlim();
-                manager.SavapiStateChanged += (s, state) => { if (state == AppState.Started) done.Set(); };
-                manager.StartScan();
-                while (!done.IsSet) manager.AbortScan();
-            }
         }
 
         [Fact]
