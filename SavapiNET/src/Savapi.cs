@@ -361,7 +361,7 @@ namespace SavapiNET
             CheckResult(NativeMethods.SAVAPI_initialize(ref init));
 
             // When initializing the Savapi create mutex
-            Scanner.CreateSyncStrctures();
+            Scanner.CreateSyncStructures();
 
             if (protectionCloud == ProtectionCloud.Enabled)
             {

@@ -106,7 +106,7 @@ namespace SavapiNET
 
         public event EventHandler<OnAccessFileResultEventArgs> OnAccessFileResult;
 
-        internal static void CreateSyncStrctures()
+        internal static void CreateSyncStructures()
         {
             globalMutex = new Mutex();
         }

@@ -26,7 +26,7 @@ namespace SavapiNET
 
         private string vdfsDirectoryPath = Savapi.SavapiSdkBinPath;
 
-        private string avllDirectoryPath = Savapi.SavapiSdkBinPath;
+        private string avDllDirectoryPath = Savapi.SavapiSdkBinPath;
 
         /// <summary>
         /// For example, a bin path of C:\X gives the key file C:\X\HBEDV.KEY.
@@ -115,11 +115,11 @@ namespace SavapiNET
         {
             get
             {
-                return avllDirectoryPath;
+                return avDllDirectoryPath;
             }
             set
             {
-                avllDirectoryPath = value;
+                avDllDirectoryPath = value;
             }
         }
 
