@@ -62,7 +62,7 @@ namespace OpacityWindowWpf
             PanelGridPath.Name = "GridAv";
             PanelGridPath.Stroke = Brushes.Black;
             PanelGridPath.Fill = Brushes.Black;
-            PanelGridPath.Opacity = 0.70;
+            PanelGridPath.Opacity = Skin.Opacity;
             PanelGridPath.Margin = new Thickness(0);
             PanelGridPath.Stretch = Stretch.Fill;
             PanelGridPath.Width = this.Width;

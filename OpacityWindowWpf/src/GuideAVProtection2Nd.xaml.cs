@@ -55,7 +55,7 @@ namespace OpacityWindowWpf
             PanelGridPath.Name = "GridAv2";
             PanelGridPath.Stroke = Brushes.Black;
             PanelGridPath.Fill = Brushes.Black;
-            PanelGridPath.Opacity = 0.70;
+            PanelGridPath.Opacity = Skin.Opacity;
             PanelGridPath.Margin = new Thickness(0);
             PanelGridPath.Stretch = Stretch.Fill;
             // The outer rectangle starts at 0,0 and matches these sizes, so Stretch.Fill leaves

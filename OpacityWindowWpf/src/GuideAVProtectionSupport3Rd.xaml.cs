@@ -66,7 +66,7 @@ namespace OpacityWindowWpf
             PanelGridPath.Name = "GridWeb";
             PanelGridPath.Stroke = Brushes.Black;
             PanelGridPath.Fill = Brushes.Black;
-            PanelGridPath.Opacity = 0.70;
+            PanelGridPath.Opacity = Skin.Opacity;
             PanelGridPath.Margin = new Thickness(0);
             PanelGridPath.Stretch = Stretch.Fill;
             // With Stretch.Fill the geometry bounds are scaled to Width and Height. The outer

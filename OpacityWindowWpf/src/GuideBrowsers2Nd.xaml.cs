@@ -43,7 +43,7 @@ public partial class GuideBrowsers2Nd : UserControl, ISwitchable
             Name = "GridBrowsers2",
             Stroke = Brushes.Black,
             Fill = Brushes.Black,
-            Opacity = 0.7,
+            Opacity = Skin.Opacity,
             Margin = new Thickness(0),
             Stretch = Stretch.Fill,
             Width = this.Width,

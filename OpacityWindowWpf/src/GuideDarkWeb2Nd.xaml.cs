@@ -51,7 +51,7 @@ namespace OpacityWindowWpf
                 Name = "GridWeb2",
                 Stroke = Brushes.Black,
                 Fill = Brushes.Black,
-                Opacity = 0.7,
+                Opacity = Skin.Opacity,
                 Margin = new Thickness(0d),
                 Stretch = Stretch.Fill,
                 Width = Width,

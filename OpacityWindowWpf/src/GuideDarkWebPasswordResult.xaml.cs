@@ -48,7 +48,7 @@ namespace OpacityWindowWpf
                 Name = "GridWeb",
                 Stroke = Brushes.Black,
                 Fill = Brushes.Black,
-                Opacity = 0.7,
+                Opacity = Skin.Opacity,
                 Margin = new Thickness(0),
                 Stretch = Stretch.Fill
             };

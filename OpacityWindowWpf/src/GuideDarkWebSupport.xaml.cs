@@ -52,7 +52,7 @@ namespace OpacityWindowWpf
                 Name = "GridDArkWebSupport",
                 Stroke = Brushes.Black,
                 Fill = Brushes.Black,
-                Opacity = 0.7,
+                Opacity = Skin.Opacity,
                 Margin = new Thickness(0),
                 Stretch = Stretch.Fill
             };

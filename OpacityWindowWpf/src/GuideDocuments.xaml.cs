@@ -50,7 +50,7 @@ namespace OpacityWindowWpf
                 Name = "GridDocuments",
                 Stroke = Brushes.Black,
                 Fill = Brushes.Black,
-                Opacity = 0.7,
+                Opacity = Skin.Opacity,
                 Margin = new Thickness(0, 0, 0, 0),
                 Stretch = Stretch.Fill,
                 Width = Width,

@@ -49,7 +49,7 @@ namespace OpacityWindowWpf
                 Name = "GridLogins2",
                 Stroke = Brushes.Black,
                 Fill = Brushes.Black,
-                Opacity = 0.7,
+                Opacity = Skin.Opacity,
                 Margin = new Thickness(0d),
                 Stretch = Stretch.Fill,
                 Width = Width,

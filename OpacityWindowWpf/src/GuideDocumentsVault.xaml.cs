@@ -70,7 +70,7 @@ namespace OpacityWindowWpf
                 Name = "GridVaultDoc",
                 Stroke = Brushes.Black,
                 Fill = Brushes.Black,
-                Opacity = 0.7,
+                Opacity = Skin.Opacity,
                 Margin = new Thickness(0),
                 Stretch = Stretch.Fill,
                 Width = Width,

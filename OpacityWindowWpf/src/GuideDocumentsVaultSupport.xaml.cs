@@ -56,7 +56,7 @@ public partial class GuideDocumentsVaultSupport : UserControl, ISwitchable
             Name = "GridVaultDocSupport",
             Stroke = Brushes.Black,
             Fill = Brushes.Black,
-            Opacity = 0.7,
+            Opacity = Skin.Opacity,
             Margin = new Thickness(0),
             Stretch = Stretch.Fill,
             Width = this.Width,

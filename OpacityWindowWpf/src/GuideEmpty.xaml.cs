@@ -41,7 +41,7 @@ namespace OpacityWindowWpf
             PanelGridPath.Name = "GridEmpty";
             PanelGridPath.Stroke = Brushes.Black;
             PanelGridPath.Fill = Brushes.Black;
-            PanelGridPath.Opacity = 0.7;
+            PanelGridPath.Opacity = Skin.Opacity;
             PanelGridPath.Margin = new Thickness(0);
             PanelGridPath.Stretch = Stretch.Fill;
             // Width and Height here are the values set in XAML (1366x768), already applied by

@@ -58,7 +58,7 @@ namespace OpacityWindowWpf
                 Name = "GridMainStatus4",
                 Stroke = Brushes.Black,
                 Fill = Brushes.Black,
-                Opacity = 0.7,
+                Opacity = Skin.Opacity,
                 Margin = new Thickness(0, 0, 0, 0),
                 Stretch = Stretch.Fill,
                 Width = Width,

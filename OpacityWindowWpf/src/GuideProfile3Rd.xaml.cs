@@ -54,7 +54,7 @@ public partial class GuideProfile3Rd : UserControl, ISwitchable
             Name = "GridProfile3",
             Stroke = Brushes.Black,
             Fill = Brushes.Black,
-            Opacity = 0.7,
+            Opacity = Skin.Opacity,
             Margin = new Thickness(0),
             Stretch = Stretch.Fill,
             Width = this.Width,

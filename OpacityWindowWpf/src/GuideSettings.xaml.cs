@@ -51,7 +51,7 @@ namespace OpacityWindowWpf
             PanelGridPath.Name = "GridVaultSettings";
             PanelGridPath.Stroke = Brushes.Black;
             PanelGridPath.Fill = Brushes.Black;
-            PanelGridPath.Opacity = 0.7;
+            PanelGridPath.Opacity = Skin.Opacity;
             PanelGridPath.Margin = new Thickness(0);
             PanelGridPath.Stretch = Stretch.Fill;
             // Uses the control's Width and Height as they stand now; unset values are NaN and give

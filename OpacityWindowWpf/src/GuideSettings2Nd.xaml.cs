@@ -56,7 +56,7 @@ namespace OpacityWindowWpf
             PanelGridPath.Name = "GridWeb2";
             PanelGridPath.Stroke = Brushes.Black;
             PanelGridPath.Fill = Brushes.Black;
-            PanelGridPath.Opacity = 0.7;
+            PanelGridPath.Opacity = Skin.Opacity;
             PanelGridPath.Margin = new Thickness(0);
             PanelGridPath.Stretch = Stretch.Fill;
             // Width and Height are the values set by now; if unset they are NaN, and the overlay

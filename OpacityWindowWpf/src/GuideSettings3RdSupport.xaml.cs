@@ -65,7 +65,7 @@ namespace OpacityWindowWpf {
 				Name = "GridVaultDocSupport",
 				Stroke = Brushes.Black,
 				Fill = Brushes.Black,
-				Opacity = 0.7,
+				Opacity = Skin.Opacity,
 				Margin = new Thickness(0),
 				Stretch = Stretch.Fill,
 				Width = Width,

@@ -77,7 +77,7 @@ namespace OpacityWindowWpf
             PanelGridPath.Name = "GridVaultDocSupport";
             PanelGridPath.Stroke = Brushes.Black;
             PanelGridPath.Fill = Brushes.Black;
-            PanelGridPath.Opacity = 0.7;
+            PanelGridPath.Opacity = Skin.Opacity;
             PanelGridPath.Margin = new Thickness(0);
             PanelGridPath.Stretch = Stretch.Fill;
             // Width and Height here are the XAML values, 1024 by 768.

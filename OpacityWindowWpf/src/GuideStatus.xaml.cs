@@ -71,7 +71,7 @@ namespace OpacityWindowWpf
             PanelGridPath.Name = "GridMainStatus";
             PanelGridPath.Stroke = Brushes.Black;
             PanelGridPath.Fill = Brushes.Black;
-            PanelGridPath.Opacity = 0.7;
+            PanelGridPath.Opacity = Skin.Opacity;
             PanelGridPath.Margin = new Thickness(0);
             PanelGridPath.Stretch = Stretch.Fill;
             // Width and Height are the control's explicit size; if unset they are NaN and the

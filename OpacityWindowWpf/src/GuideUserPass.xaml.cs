@@ -55,7 +55,7 @@ namespace OpacityWindowWpf
             var combine = Geometry.Combine(rectangle1, rectangle2, GeometryCombineMode.Exclude, null);
 
             //This is the window with black opacity in it
-            PanelGridPath = new Path { Name = "GridLogins", Stroke = Brushes.Black, Fill = Brushes.Black, Opacity = 0.7, Margin = new Thickness(0), Stretch = Stretch.Fill, Width = Width, Height = Height };
+            PanelGridPath = new Path { Name = "GridLogins", Stroke = Brushes.Black, Fill = Brushes.Black, Opacity = Skin.Opacity, Margin = new Thickness(0), Stretch = Stretch.Fill, Width = Width, Height = Height };
             var path = PanelGridPath;
             path.Data = combine;
 

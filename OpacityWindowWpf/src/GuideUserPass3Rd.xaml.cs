@@ -77,7 +77,7 @@ namespace OpacityWindowWpf
             var secondPath = Geometry.Combine(combine, g1, GeometryCombineMode.Exclude, null);
 
             //This is the window with black opacity in it
-            PanelGridPath = new Path { Name = "GridLogins3", Stroke = Brushes.Black, Fill = Brushes.Black, Opacity = 0.7, Margin = new Thickness(0), Stretch = Stretch.Fill, Width = Width, Height = Height };
+            PanelGridPath = new Path { Name = "GridLogins3", Stroke = Brushes.Black, Fill = Brushes.Black, Opacity = Skin.Opacity, Margin = new Thickness(0), Stretch = Stretch.Fill, Width = Width, Height = Height };
             var path = PanelGridPath;
             path.Data = secondPath;
 

@@ -61,7 +61,7 @@ namespace OpacityWindowWpf
                 Name = "GridMainStatus4",
                 Stroke = Brushes.Black,
                 Fill = Brushes.Black,
-                Opacity = 0.7,
+                Opacity = Skin.Opacity,
                 Margin = new Thickness(0),
                 Stretch = System.Windows.Media.Stretch.Fill,
                 Width = Width,

@@ -35,7 +35,7 @@ namespace OpacityWindowWpf
                 Name = "GridVpn",
                 Stroke = Brushes.Black,
                 Fill = Brushes.Black,
-                Opacity = 0.7,
+                Opacity = Skin.Opacity,
                 Margin = new Thickness(0),
                 Stretch = Stretch.Fill,
                 Width = Width,
