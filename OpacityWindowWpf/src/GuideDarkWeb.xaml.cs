@@ -87,9 +87,9 @@ namespace OpacityWindowWpf
 
             // The holes are excluded one after another, so they may overlap. For example, holes of
             // 100, 50, 200, 40 and 400, 50, 30, 30 leave two separate windows.
-            var combined22 = Geometry.Combine(combined, g, GeometryCombineMode.Exclude, null);
+            var withSecondHole = Geometry.Combine(combined, g, GeometryCombineMode.Exclude, null);
 
-            PanelGridPath.Data = combined22;
+            PanelGridPath.Data = withSecondHole;
 
             PanelDarkWeb.Children.Add(PanelGridPath);
 

@@ -69,18 +69,18 @@ namespace OpacityWindowWpf
             PanelGridPath.Width = Width;
             PanelGridPath.Height = Height;
             
-            var e1 = new RectangleGeometry(new Rect(0, 0, Width, Height));
+            var fullRectangle = new RectangleGeometry(new Rect(0, 0, Width, Height));
 
-            var e2 =
+            var punchHole =
                 new RectangleGeometry(new Rect(PunchHoleLocationX, PunchHoleLocationY, PunchHoleWidth,
                     PunchHoleHeight));
 
             // Exclude subtracts the hole from the full rectangle, so the dim fill leaves the
             // document list visible. Example: a 800x600 control with hole 100,50,300x200 dims
             // everything but that 300x200 area.
-            var e4 = Geometry.Combine(e1, e2, GeometryCombineMode.Exclude, null);
+            var combined = Geometry.Combine(fullRectangle, punchHole, GeometryCombineMode.Exclude, null);
 
-            PanelGridPath.Data = e4;
+            PanelGridPath.Data = combined;
 
             PanelDocuments2Nd.Children.Add(PanelGridPath);
 
@@ -140,15 +140,14 @@ namespace OpacityWindowWpf
 
             // A white 1.5 wide dashed outline around the same rectangle as the hole, so it shows
             // against the dark overlay.
-            var blackPen = new Pen(new SolidColorBrush(Color.FromRgb(Convert.ToByte(255), Convert.ToByte(255),
-                Convert.ToByte(255))), 1.5);
+            var borderPen = new Pen(new SolidColorBrush(Color.FromRgb(255, 255, 255)), 1.5);
 
-            blackPen.DashStyle = DashStyles.Dash;
+            borderPen.DashStyle = DashStyles.Dash;
 
 
             var rect = new Rect(new Point(PunchHoleLocationX, PunchHoleLocationY),
                 new Size(PunchHoleWidth, PunchHoleHeight));
-            drawingContext.DrawRectangle(Brushes.Transparent, blackPen, rect);
+            drawingContext.DrawRectangle(Brushes.Transparent, borderPen, rect);
 
 
             // The context must be closed before the visual renders its content.

@@ -125,15 +125,15 @@ namespace OpacityWindowWpf
         {
             var drawingVisual = new DrawingVisual();
             var drawingContext = drawingVisual.RenderOpen();
-            // The pen is white despite its name, so the dashed ring shows against the dark
+            // The pen is white, so the dashed ring shows against the dark
             // overlay.
-            var blackPen = new Pen(new SolidColorBrush(Color.FromRgb(255, 255, 255)), 1.5);
-            blackPen.DashStyle = DashStyles.Dash;
-            var test = new GeometryGroup();
+            var borderPen = new Pen(new SolidColorBrush(Color.FromRgb(255, 255, 255)), 1.5);
+            borderPen.DashStyle = DashStyles.Dash;
+            var outline = new GeometryGroup();
             var circle = new EllipseGeometry(new System.Windows.Point(PunchHoleLocationX, PunchHoleLocationY), PunchHoleWidth, PunchHoleHeight);
-            test.FillRule = FillRule.Nonzero;
-            test.Children.Add(circle);
-            drawingContext.DrawGeometry(Brushes.Transparent, blackPen, test);
+            outline.FillRule = FillRule.Nonzero;
+            outline.Children.Add(circle);
+            drawingContext.DrawGeometry(Brushes.Transparent, borderPen, outline);
             drawingContext.Close();
             return drawingVisual;
         }

@@ -80,8 +80,8 @@ namespace OpacityWindowWpf
             PanelGridPath.Height = Height;
 
 
-            var e1 = new RectangleGeometry(new Rect(0, 0, Width, Height));
-            PanelGridPath.Data = e1;
+            var fullRectangle = new RectangleGeometry(new Rect(0, 0, Width, Height));
+            PanelGridPath.Data = fullRectangle;
 
             PanelStatus.Children.Add(PanelGridPath);
 

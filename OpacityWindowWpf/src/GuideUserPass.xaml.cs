@@ -129,13 +129,13 @@ namespace OpacityWindowWpf
             var pen = new Pen(new SolidColorBrush(Color.FromRgb(255, 255, 255)), 1.5) { DashStyle = DashStyles.Dash };
 
 
-            var fg = new GeometryGroup();
-            var fg1 = new RectangleGeometry(new Rect(new Point(PunchHoleLocationX, PunchHoleLocationY), new Size(PunchHoleWidth, PunchHoleHeight)), 0, 0);
-            fg.FillRule = FillRule.Nonzero;
-            fg.Children.Add(fg1);
+            var outline = new GeometryGroup();
+            var hole = new RectangleGeometry(new Rect(new Point(PunchHoleLocationX, PunchHoleLocationY), new Size(PunchHoleWidth, PunchHoleHeight)), 0, 0);
+            outline.FillRule = FillRule.Nonzero;
+            outline.Children.Add(hole);
 
 
-            drawingContext.DrawGeometry(Brushes.Transparent, pen, fg);
+            drawingContext.DrawGeometry(Brushes.Transparent, pen, outline);
             drawingContext.Close();
 
             return drawingVisual;

@@ -162,17 +162,17 @@ namespace OpacityWindowWpf
             // overlay.
             var pen = new Pen(new SolidColorBrush(Color.FromRgb(255, 255, 255)), 1.5) { DashStyle = DashStyles.Dash };
 
-            var fg = new GeometryGroup();
-            var fg1 = new RectangleGeometry(new Rect(new Point(PunchHoleLocationX, PunchHoleLocationY), new Size(PunchHoleWidth, PunchHoleHeight)), 0, 0);
-            var fg2 = new RectangleGeometry(new Rect(new Point(PunchHoleLocationX2Nd, PunchHoleLocationY2Nd), new Size(PunchHoleWidth2Nd, PunchHoleHeight2Nd)), 0, 0);
+            var outline = new GeometryGroup();
+            var firstHole = new RectangleGeometry(new Rect(new Point(PunchHoleLocationX, PunchHoleLocationY), new Size(PunchHoleWidth, PunchHoleHeight)), 0, 0);
+            var secondHole = new RectangleGeometry(new Rect(new Point(PunchHoleLocationX2Nd, PunchHoleLocationY2Nd), new Size(PunchHoleWidth2Nd, PunchHoleHeight2Nd)), 0, 0);
 
-            fg.FillRule = FillRule.Nonzero;
-            fg.Children.Add(fg1);
-            fg.Children.Add(fg2);
+            outline.FillRule = FillRule.Nonzero;
+            outline.Children.Add(firstHole);
+            outline.Children.Add(secondHole);
 
             // The transparent fill gives the rectangles an interior without drawing over the
             // content.
-            drawingContext.DrawGeometry(Brushes.Transparent, pen, fg);
+            drawingContext.DrawGeometry(Brushes.Transparent, pen, outline);
             drawingContext.Close();
 
             return drawingVisual;
