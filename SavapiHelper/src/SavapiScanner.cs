@@ -326,13 +326,13 @@ namespace SavapiHelper
         {
             try
             {
-                bool isNull2 = Savapi.onAccess == null;
-                bool isNull = SavapiSettings?.Extensions == null;
-                bool isNull3 = !Savapi.IsOaScannerCreated;
+                bool noOnAccess = Savapi.onAccess == null;
+                bool noExtensions = SavapiSettings?.Extensions == null;
+                bool noOnAccessScanners = !Savapi.IsOaScannerCreated;
 
-                if(isNull || isNull2 || isNull3)
+                if(noExtensions || noOnAccess || noOnAccessScanners)
                 {
-                    Util.LoggerSavapi.Write($"SetOnAccessScannerExtensions reason: a: {isNull.ToString()} b: {isNull2.ToString()} c: {isNull3.ToString()}");
+                    Util.LoggerSavapi.Write($"SetOnAccessScannerExtensions reason: a: {noExtensions.ToString()} b: {noOnAccess.ToString()} c: {noOnAccessScanners.ToString()}");
                     return;
                 }
 
@@ -590,13 +590,12 @@ namespace SavapiHelper
                     CurrentAvState = AppState.ReloadEngineEnded;
                     if(SavapiSettings != null)
                     {
-                        Version version = Savapi.VdfVersion;
-                        SavapiSettings.VdfVersion = version;
+                        SavapiSettings.VdfVersion = Savapi.VdfVersion;
                         return;
                     }
                     try
                     {
-                        Settings s = new Settings($"{Helper.DocumentsFolder}\\{$"{LabelSetup.LabelNameNoSpace}.{"AV"}"}.settings");
+                        Settings s = new Settings($"{Helper.DocumentsFolder}\\{LabelSetup.LabelNameNoSpace}.AV.settings");
                         s.Load();
                         s.Set("VdfVersion", Savapi.VdfVersion);
                     }
@@ -627,24 +626,24 @@ namespace SavapiHelper
 
         public static bool OaScanner()
         {
-            bool IsStarted = false;
+            bool isStarted = false;
             Util.LoggerSavapi.Write($"OaScanner IsOaAccessEnabled: {Savapi.IsOaAccessEnabled.ToString()} SavapiSettings.ApEnabled: {SavapiSettings.ApEnabled.ToString()}");
             if(SavapiSettings.ApEnabled && !Savapi.IsOaAccessEnabled)
             {
-                IsStarted = Savapi.OnAccessStartScan();
-                Util.LoggerSavapi.Write($"OnAccess scanner started.{IsStarted.ToString()}");
+                isStarted = Savapi.OnAccessStartScan();
+                Util.LoggerSavapi.Write($"OnAccess scanner started.{isStarted.ToString()}");
             }
             else if(SavapiSettings.ApEnabled && Savapi.IsOaAccessEnabled)
             {
-                IsStarted = true;
+                isStarted = true;
             }
             else if(!SavapiSettings.ApEnabled && Savapi.IsOaAccessEnabled)
             {
-                IsStarted = Savapi.OnAccessStopScan();
-                Util.LoggerSavapi.Write($"OnAccess scanner stopped.{IsStarted.ToString()}");
+                isStarted = Savapi.OnAccessStopScan();
+                Util.LoggerSavapi.Write($"OnAccess scanner stopped.{isStarted.ToString()}");
             }
 
-            return IsStarted;
+            return isStarted;
         }
 
         public static void StopOaScan()
@@ -700,9 +699,8 @@ namespace SavapiHelper
                 scanner.userData.malwareFound = true;
                 string malwareName = fileStatusEventArgs.FileStatusData.MalwareInfo.Name;
                 scanner.userData.malwareName = malwareName;
-                string det = fileStatusEventArgs.FileStatusData.MalwareInfo.Name;
 
-                var data = CreateFileStatusDataSer(fileStatusEventArgs.FileStatusData.ScanAnswer, filePath, det,
+                var data = CreateFileStatusDataSer(fileStatusEventArgs.FileStatusData.ScanAnswer, filePath, malwareName,
                                                 fileStatusEventArgs.FileStatusData.MalwareInfo.Type,
                                                 fileStatusEventArgs.FileStatusData.MalwareInfo.Message, action: CleanAction.Quarantine);
                 AddItem(infectedFiles, data);
@@ -721,11 +719,11 @@ namespace SavapiHelper
 
 
 
-        private static Task<bool> OnThreatFound(OnAccessFileResultEventArgs fileStatusEventArgs, ScannerUserData scannerUserData)
+        private static Task<bool> OnThreatFound(OnAccessFileResultEventArgs fileResultEventArgs, ScannerUserData scannerUserData)
         {
-            Util.LoggerSavapi.Write("OnThreatFound: FILE" + fileStatusEventArgs.OnAccessFileResult.Filename + " MALWARE NAME: " + scannerUserData.malwareName);
+            Util.LoggerSavapi.Write("OnThreatFound: FILE" + fileResultEventArgs.OnAccessFileResult.Filename + " MALWARE NAME: " + scannerUserData.malwareName);
 
-            var filePath = fileStatusEventArgs.OnAccessFileResult.Filename;
+            var filePath = fileResultEventArgs.OnAccessFileResult.Filename;
             lock(lockReport)
             {
                 // Takes this file's entry; the entries of files other instances reported go back.
@@ -825,9 +823,7 @@ namespace SavapiHelper
         {
             try
             {
-                var result = blockingCollection.TryTake(out T tmp);
-                data = tmp;
-                return result;
+                return blockingCollection.TryTake(out data);
             }
             catch(InvalidOperationException)
             {
@@ -1260,13 +1256,11 @@ namespace SavapiHelper
 
             if(!Directory.Exists(winver)) return;
 
-            var avgioSource = winver;
-
             string workingDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             if(!Directory.Exists(workingDir)) return;
 
 
-            var sourceFilePath = Path.Combine(avgioSource, avgioFile);
+            var sourceFilePath = Path.Combine(winver, avgioFile);
             var destFilePath = Path.Combine(workingDir, avgioFile);
 
             if(!File.Exists(sourceFilePath))
